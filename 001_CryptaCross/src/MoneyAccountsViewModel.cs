@@ -1,0 +1,192 @@
+using Pelnevik.Cross;
+using Pelnevik.Cross.UI;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace Crypta.Cross
+{
+    /// <summary>
+    /// Keeps Items as a filtered, title-ordered view of the database accounts and follows database
+    /// changes while alive.
+    /// </summary>
+    internal class MoneyAccountsViewModel : BaseViewModel
+    {
+        public GObservableCollection<MoneyAccount> Items;
+        public ICommand AddCommand;
+        public ICommand EditCommand;
+        public ICommand MenuCommand;
+        public ICommand OperationsCommand;
+        public ICommand PasswordsCommand;
+        public ICommand SearchChangedCommand;
+        string _search = "";
+        public string Search
+        {
+            get => _search;
+            set => Set(ref _search, value);
+        }
+
+        public MoneyAccountsViewModel()
+        {
+            Items = new GObservableCollection<MoneyAccount>();
+            AddCommand = CatchCommand(async () =>
+            {
+                await Add();
+            });
+            EditCommand = CatchCommand(async obj =>
+            {
+                await Edit(obj);
+            });
+            MenuCommand = new GCommand(async () =>
+            {
+                await Menu();
+            });
+            OperationsCommand = CatchCommand(async obj =>
+            {
+                await Operations(obj);
+            });
+            PasswordsCommand = CatchCommand(async () =>
+            {
+                await NavigateToPasswords();
+            });
+            SearchChangedCommand = new GCommand(async () =>
+            {
+                await StartSearch();
+            });
+            // These handlers keep Items in step with edits made on other screens without a full
+            // rebuild.
+            Context.Database.MoneyAccounts.CollectionChanged += OnCollectionChanged;
+            Context.Database.MoneyAccounts.ItemChanged += OnItemChanged;
+        }
+
+        CancellationTokenSource cts = new CancellationTokenSource();
+        public async Task StartSearch()
+        {
+            // Cancelling the previous token stops an earlier filter loop before Items is cleared
+            // and refilled.
+            cts.Cancel();
+            cts = new CancellationTokenSource();
+            var ctok = cts.Token;
+            Items.Clear();
+            // Matching runs against the current Search text; an empty result leaves Items empty.
+            var filtered = Context.Database.MoneyAccounts.Where(x => SmartSearch.SmartMatch(x.Title, Search)).OrderBy(x => x.Title);
+            foreach (var item in filtered)
+            {
+                if (ctok.IsCancellationRequested)
+                {
+                    break;
+                }
+                Items.Add(item);
+            }
+            await Task.FromResult(0);
+        }
+
+        public Task StopSearch()
+        {
+            cts.Cancel();
+            return Task.FromResult(0);
+        }
+
+        void OnItemChanged(object? sender, PropertyChangedEventArgs e)
+        {
+            // Only a title change moves an account, because the list order depends on the title
+            // alone.
+            if (e.PropertyName == "Title")
+            {
+                var obj = sender as MoneyAccount;
+                // Removing then re-adding puts the renamed account at its new sorted position.
+                Items.Remove(obj);
+                AddItem(obj);
+            }
+        }
+
+        void OnCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        {
+            // A reset carries no old items, so the whole list is cleared here.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                Items.Clear();
+            }
+            if (!(e.OldItems is null))
+            {
+                foreach (MoneyAccount item in e.OldItems)
+                {
+                    Items.Remove(item);
+                }
+            }
+            if (!(e.NewItems is null))
+            {
+                foreach (MoneyAccount item in e.NewItems)
+                {
+                    AddItem(item);
+                }
+            }
+        }
+
+        void AddItem(MoneyAccount item)
+        {
+            // Inserts before the first title that sorts after the new one, keeping
+            // culture-sensitive order; if none does, it goes at the end.
+            var pos = Items.FirstOrDefault(x => string.Compare(x.Title, item.Title) > 0);
+            if (pos is null)
+            {
+                Items.Add(item);
+            }
+            else
+            {
+                var ind = Items.IndexOf(pos);
+                Items.Insert(ind, item);
+            }
+        }
+
+        async Task Add()
+        {
+            var vm = new MoneyAccountViewModel(null);
+            var v = new MoneyAccountView(vm);
+            NavigationService.Navigate(v);
+            await Task.FromResult(0);
+        }
+
+        async Task Edit(object obj)
+        {
+            // The list click passes the row index, so it must be read against Items before the
+            // list changes again.
+            int ind = (int)obj;
+            var vm = new MoneyAccountViewModel(Items[ind]);
+            var v = new MoneyAccountView(vm);
+            NavigationService.Navigate(v);
+            await Task.FromResult(0);
+        }
+
+        async Task Menu()
+        {
+            var user = Context.Configuration.CloudUsername;
+            var vm = new MenuViewModel();
+            var buttons = new List<GCommandButton>();
+            buttons.Add(new GCommandButton("Backup", vm.BackupMenuCommand));
+            buttons.Add(new GCommandButton("Restore", vm.RestoreMenuCommand));
+            buttons.Add(new GCommandButton("Change password", vm.ChangePasswordCommand));
+            // Biometric entries sit between password change and cloud, and may add none.
+            await AddBioAuthenticationMenus(buttons);
+            buttons.Add(new GCommandButton("Cloud", vm.CloudMenuCommand));
+            buttons.Add(new GCommandButton("Reset database", vm.ResetCommand));
+            buttons.Add(new GCommandButton("Logout", vm.LogoutCommand));
+            buttons.Add(new GCommandButton("Info", vm.AboutCommand));
+            var v = new MenuView(vm, buttons);
+            NavigationService.Navigate(v);
+        }
+
+        async Task Operations(object obj)
+        {
+            int ind = (int)obj;
+            var vm = new MoneyOperationsViewModel(Items[ind]);
+            var v = new MoneyOperationsView(vm);
+            NavigationService.Navigate(v);
+            await Task.FromResult(0);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+
+namespace Pelnevik.Cross.WPF
+{
+    public class GPhotoPickerService : GFileOpenPickerService, IPhotoPickerService, IService
+    {
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
+
+        public async Task<byte[]> Pick(int width, int height, int quality)
+        {
+            var data = await Pick("*.jpg");
+            if (data != null)
+            {
+                data = ResizeImage(data, width, height, quality);
+            }
+            return data;
+        }
+
+        public static byte[] ResizeImage(byte[] data, int width, int height, int quality)
+        {
+            byte[] result = data;
+            using (Image img = CreateImage(data))
+            {
+                int w = img.Width;
+                int h = img.Height;
+
+                if (h > w && height < width || h < w && height > width)
+                {
+                    int temp = width;
+                    width = height;
+                    height = temp;
+                }
+
+                if (w > width || h > height)
+                {
+                    double newWidthAspect = (double)width / (double)w;
+                    double newHeightAspect = (double)height / (double)h;
+
+                    double scale = Math.Min(newWidthAspect, newHeightAspect);
+
+                    w = (int)(w * scale);
+                    h = (int)(h * scale);
+                    result = CreateJpeg(CreateBitmapImage(new Bitmap(img, new Size(w, h))));
+                }
+            }
+
+            return result;
+        }
+
+        private static Image CreateImage(byte[] data)
+        {
+            using (var m = new MemoryStream(data))
+            {
+                return Image.FromStream(m);
+            }
+        }
+
+        private static byte[] CreateJpeg(BitmapImage imageC)
+        {
+            MemoryStream ms = new MemoryStream();
+            var encoder = new JpegBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(imageC));
+            encoder.Save(ms);
+            return ms.ToArray();
+        }
+
+        private static BitmapImage CreateBitmapImage(Bitmap bitmap)
+        {
+            var stream = new MemoryStream();
+            bitmap.Save(stream, ImageFormat.Bmp);
+            stream.Position = 0;
+            BitmapImage result = new BitmapImage();
+            result.BeginInit();
+            result.StreamSource = stream;
+            result.EndInit();
+            return result;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelnevik.Cross.WPF
+{
+    public class GPlatformService : IPlatformService, IService
+    {
+        public string GetName()
+        {
+            return "WPF";
+        }
+    }
+}
