@@ -1,0 +1,7 @@
+namespace Pelnevik.Cross
+{
+    public interface IHttpFactory : IService
+    {
+        IHttpService CreateHttpService();
+    }
+}

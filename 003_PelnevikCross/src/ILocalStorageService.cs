@@ -1,0 +1,6 @@
+namespace Pelnevik.Cross
+{
+    public interface ILocalStorageService : IStorageService
+    {
+    }
+}

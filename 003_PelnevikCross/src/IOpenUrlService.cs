@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Pelnevik.Cross
+{
+    public interface IOpenUrlService : IService
+    {
+        Task OpenUrl(string url);
+    }
+}
