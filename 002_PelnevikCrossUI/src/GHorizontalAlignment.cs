@@ -1,0 +1,3 @@
+namespace Pelnevik.Cross.UI;
+
+public enum GHorizontalAlignment { Left, Center, Right }

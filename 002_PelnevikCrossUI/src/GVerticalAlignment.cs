@@ -1,0 +1,3 @@
+namespace Pelnevik.Cross.UI;
+
+public enum GVerticalAlignment { Top, Center, Bottom }

@@ -1,0 +1,6 @@
+namespace Pelnevik.Cross.UI;
+
+public interface IButton : IControl, IForeground, IFont
+{
+    GEvent Clicked { get; }
+}

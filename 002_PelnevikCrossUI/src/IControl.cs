@@ -1,0 +1,16 @@
+namespace Pelnevik.Cross.UI;
+
+public interface IControl
+{
+    bool IsVisible { get; set; }
+    bool IsEnabled { get; set; }
+
+    /// <summary>
+    /// A fixed width; without one the control keeps its natural width.
+    /// </summary>
+    int Width { set; }
+
+    GColor Background { set; }
+    GHorizontalAlignment HorizontalContentAlignment { set; }
+    GVerticalAlignment VerticalContentAlignment { set; }
+}

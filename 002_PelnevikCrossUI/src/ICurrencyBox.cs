@@ -1,0 +1,5 @@
+namespace Pelnevik.Cross.UI;
+
+public interface ICurrencyBox : IDecimalBox
+{
+}

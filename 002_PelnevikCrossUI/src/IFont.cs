@@ -1,0 +1,6 @@
+namespace Pelnevik.Cross.UI;
+
+public interface IFont
+{
+    int FontSize { set; }
+}

@@ -1,0 +1,6 @@
+namespace Pelnevik.Cross.UI;
+
+public interface IForeground
+{
+    GColor Foreground { set; }
+}

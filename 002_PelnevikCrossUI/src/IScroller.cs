@@ -1,0 +1,7 @@
+namespace Pelnevik.Cross.UI;
+
+public interface IScroller : IControl
+{
+    IControl Content { set; }
+    float ZoomFactor { get; set; }
+}
