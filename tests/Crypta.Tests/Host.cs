@@ -1,0 +1,149 @@
+using System.Text;
+using System.Windows.Input;
+using Crypta.Cross;
+using Pelnevik.Cross;
+using Pelnevik.Cross.UI;
+using Pelnevik.Cross.WPF;
+
+namespace Crypta.Tests;
+
+/// <summary>
+/// The program as the start joins it, with the real encryption and storage on a temporary folder
+/// and stand-ins for what needs the Windows desktop.
+/// </summary>
+sealed class Host : IDisposable
+{
+    public readonly string Folder = Directory.CreateTempSubdirectory("crypta").FullName;
+    public readonly GServiceProvider Services = new();
+    public readonly TestNavigation Navigation;
+    public readonly TestMessages Messages = new();
+    public readonly TestBiometric Biometric = new();
+    public readonly GEncryptionService Encryption = new();
+
+    public Host()
+    {
+        App.Instance = new App();
+        Services.Add<INavigationService>(Navigation = new TestNavigation(new TestFactory()));
+        Services.Add<IShowMessageService>(Messages);
+        Services.Add<IEncryptionService>(Encryption);
+        Services.Add<ILocalStorageService>(new GLocalStorageService(Folder));
+        Services.Add<IHttpFactory>(new GHttpFactory());
+        Services.Add<IBiometricAuthenticationService>(Biometric);
+    }
+
+    public string DatabasePath => Path.Combine(Folder, App.Instance.DatabaseFilename);
+
+    public void Start() => Ui.Run(async () => await App.Instance.Run(Services));
+
+    public void Execute(ICommand command, object parameter = null) => Ui.Run(() => command.Execute(parameter));
+
+    public T View<T>() where T : GBaseView => Assert.IsType<T>(Navigation.View, false);
+
+    public void WriteDatabase(string json, string password) =>
+        File.WriteAllBytes(DatabasePath, Encryption.Encrypt(Encoding.UTF8.GetBytes(json), password).Result);
+
+    public string ReadDatabase(string password) =>
+        Encoding.UTF8.GetString(Encryption.Decrypt(File.ReadAllBytes(DatabasePath), password).Result);
+
+    public void Dispose() => Directory.Delete(Folder, true);
+}
+
+/// <summary>
+/// Keeps the history as the WPF navigation does and shows each view as the window does: a new
+/// page, its layout on a 400 x 600 rectangle, then OnLoaded.
+/// </summary>
+sealed class TestNavigation(TestFactory factory) : INavigationService
+{
+    readonly List<(GBaseView View, ICommand Forward)> history = new();
+    ICommand forward;
+    TaskCompletionSource<int> dialog;
+
+    public GBaseView View;
+    public Dictionary<IControl, GRect> Layout;
+
+    public void Navigate(GBaseView view, bool canGoBack = true, ICommand forwardCommand = null)
+    {
+        if (canGoBack)
+            history.Add((View, forward));
+        else
+            history.Clear();
+        Show(view, forwardCommand);
+    }
+
+    public void Back()
+    {
+        if (history.Count > 0)
+        {
+            var (view, command) = history[^1];
+            history.RemoveAt(history.Count - 1);
+            Show(view, command);
+        }
+        dialog?.TrySetResult(0);
+        dialog = null;
+    }
+
+    public void Forward() => forward?.Execute(null);
+
+    public Task<int> ShowDialog(GBaseView view)
+    {
+        dialog = new TaskCompletionSource<int>();
+        Navigate(view);
+        return dialog.Task;
+    }
+
+    public bool CanGoBack() => history.Count > 0;
+
+    async void Show(GBaseView view, ICommand forwardCommand)
+    {
+        var old = View;
+        View = view;
+        forward = forwardCommand;
+        if (old != null)
+            await old.OnUnloaded();
+        view.GetPage(factory);
+        var rect = new GRect(0, 0, 400, 600);
+        Layout = view.GetLayout(rect).Evaluate(rect, TestFactory.Size);
+        await view.OnLoaded();
+    }
+}
+
+/// <summary>
+/// Answers each message with the next scripted button text, else with the default button.
+/// </summary>
+sealed class TestMessages : IShowMessageService
+{
+    public readonly Queue<string> Answers = new();
+    public readonly List<string> Texts = new();
+
+    public Task<int> ShowMessage(string title, string message, string[] buttons, int defaultButtonIndex, int cancelButtonIndex)
+    {
+        Texts.Add(message);
+        return Task.FromResult(Answers.Count > 0 ? Array.IndexOf(buttons, Answers.Dequeue()) : defaultButtonIndex);
+    }
+}
+
+/// <summary>
+/// Windows Hello as a dictionary of keys.
+/// </summary>
+sealed class TestBiometric : IBiometricAuthenticationService
+{
+    public readonly Dictionary<string, string> Keys = new();
+
+    public bool Supported { get; set; }
+
+    public string Name => "Windows Hello";
+
+    public bool ProvidesUIConfirmation => true;
+
+    public Task<bool> IsSupported() => Task.FromResult(Supported);
+
+    public Task<bool> SaveKey(string key, string value)
+    {
+        Keys[key] = value;
+        return Task.FromResult(true);
+    }
+
+    public Task<Tuple<bool, string>> LoadKey(string key) => Task.FromResult(Tuple.Create(Keys.TryGetValue(key, out var value), value));
+
+    public Task<bool> RemoveKey(string key) => Task.FromResult(Keys.Remove(key));
+}
