@@ -8,7 +8,7 @@ namespace Pelnevik.Cross.UI;
 public abstract class GDefaultView<T> : GBaseView<T> where T : IViewModel
 {
     public List<IControl> Controls = new List<IControl>();
-    public GLayout Layout = new GLayout();
+    public GLayout Layout;
 
     protected GDefaultView(string title, T viewModel) : base(title)
     {

@@ -2,7 +2,7 @@ namespace Pelnevik.Cross.UI;
 
 public interface IControl
 {
-    bool IsVisible { get; set; }
+    bool IsVisible { set; }
     bool IsEnabled { get; set; }
 
     /// <summary>

@@ -16,6 +16,4 @@ public interface IPage
     /// Pressed by Escape.
     /// </summary>
     IButton CancelButton { set; }
-
-    GColor Background { get; set; }
 }

@@ -2,6 +2,4 @@ namespace Pelnevik.Cross.UI;
 
 public interface IScroller : IControl
 {
-    IControl Content { set; }
-    float ZoomFactor { get; set; }
 }
