@@ -18,6 +18,7 @@ sealed class Host : IDisposable
     public readonly TestNavigation Navigation;
     public readonly TestMessages Messages = new();
     public readonly TestBiometric Biometric = new();
+    public readonly TestDesktop Desktop = new();
     public readonly GEncryptionService Encryption = new();
 
     public Host()
@@ -29,15 +30,47 @@ sealed class Host : IDisposable
         Services.Add<ILocalStorageService>(new GLocalStorageService(Folder));
         Services.Add<IHttpFactory>(new GHttpFactory());
         Services.Add<IBiometricAuthenticationService>(Biometric);
+        Services.Add<IClipboardService>(Desktop);
+        Services.Add<IOpenUrlService>(Desktop);
+        Services.Add<IFileOpenPickerService>(Desktop);
+        Services.Add<IFileSavePickerService>(Desktop);
+        Services.Add<IMailSenderService>(Desktop);
+        Services.Add<IAppLifecycleService>(Desktop);
     }
 
     public string DatabasePath => Path.Combine(Folder, App.Instance.DatabaseFilename);
+
+    /// <summary>
+    /// A host whose database holds this JSON for the password "secret", logged in.
+    /// </summary>
+    public static Host LoggedIn(string json)
+    {
+        var host = new Host();
+        host.WriteDatabase(json, "secret");
+        host.Start();
+        host.Login("secret");
+        return host;
+    }
 
     public void Start() => Ui.Run(async () => await App.Instance.Run(Services));
 
     public void Execute(ICommand command, object parameter = null) => Ui.Run(() => command.Execute(parameter));
 
     public T View<T>() where T : GBaseView => Assert.IsType<T>(Navigation.View, false);
+
+    /// <summary>
+    /// Clicks the shown control with this text, as the user would.
+    /// </summary>
+    public void Click(string text) => Ui.Run(() => Control(text).Click());
+
+    public TestControl Control(string text) => Navigation.Page.Controls.Cast<TestControl>().Single(x => x.Text == text && x.IsVisible);
+
+    public void Login(string password)
+    {
+        var login = View<LoginView>().ViewModel;
+        login.Password = password;
+        Execute(login.LoginCommand);
+    }
 
     public void WriteDatabase(string json, string password) =>
         File.WriteAllBytes(DatabasePath, Encryption.Encrypt(Encoding.UTF8.GetBytes(json), password).Result);
@@ -59,6 +92,7 @@ sealed class TestNavigation(TestFactory factory) : INavigationService
     TaskCompletionSource<int> dialog;
 
     public GBaseView View;
+    public TestPage Page;
     public Dictionary<IControl, GRect> Layout;
 
     public void Navigate(GBaseView view, bool canGoBack = true, ICommand forwardCommand = null)
@@ -100,7 +134,7 @@ sealed class TestNavigation(TestFactory factory) : INavigationService
         forward = forwardCommand;
         if (old != null)
             await old.OnUnloaded();
-        view.GetPage(factory);
+        Page = (TestPage)view.GetPage(factory);
         var rect = new GRect(0, 0, 400, 600);
         Layout = view.GetLayout(rect).Evaluate(rect, TestFactory.Size);
         await view.OnLoaded();
@@ -130,6 +164,7 @@ sealed class TestBiometric : IBiometricAuthenticationService
     public readonly Dictionary<string, string> Keys = new();
 
     public bool Supported { get; set; }
+    public Exception Failure;
 
     public string Name => "Windows Hello";
 
@@ -143,7 +178,47 @@ sealed class TestBiometric : IBiometricAuthenticationService
         return Task.FromResult(true);
     }
 
-    public Task<Tuple<bool, string>> LoadKey(string key) => Task.FromResult(Tuple.Create(Keys.TryGetValue(key, out var value), value));
+    public Task<Tuple<bool, string>> LoadKey(string key) =>
+        Failure != null ? Task.FromException<Tuple<bool, string>>(Failure) : Task.FromResult(Tuple.Create(Keys.TryGetValue(key, out var value), value));
 
     public Task<bool> RemoveKey(string key) => Task.FromResult(Keys.Remove(key));
+}
+
+/// <summary>
+/// The Windows desktop services: a clipboard, the opened addresses, the mails handed over, file
+/// pickers that give PickedFile and keep SavedFiles, and the window's minimise and restore.
+/// </summary>
+sealed class TestDesktop : IClipboardService, IOpenUrlService, IFileOpenPickerService, IFileSavePickerService, IMailSenderService, IAppLifecycleService
+{
+    public string Clipboard = "";
+    public readonly List<string> Urls = new();
+    public readonly List<(string Subject, Dictionary<string, byte[]> Attachments)> Mails = new();
+    public byte[] PickedFile;
+    public readonly Dictionary<string, byte[]> SavedFiles = new();
+
+    public GEvent Suspended { get; } = new();
+    public GEvent Resumed { get; } = new();
+
+    public Task Copy(string text) => Task.FromResult(Clipboard = text);
+    public Task<string> Paste() => Task.FromResult(Clipboard);
+
+    public Task OpenUrl(string url)
+    {
+        Urls.Add(url);
+        return Task.CompletedTask;
+    }
+
+    public Task<byte[]> Pick(string filename) => Task.FromResult(PickedFile);
+
+    public Task<bool> Pick(string filename, byte[] data)
+    {
+        SavedFiles[filename] = data;
+        return Task.FromResult(true);
+    }
+
+    public Task SendMail(string to, string cc, string bcc, string subject, string body, Dictionary<string, byte[]> attachments)
+    {
+        Mails.Add((subject, attachments));
+        return Task.CompletedTask;
+    }
 }

@@ -24,16 +24,16 @@ sealed class TestFactory : IFactory
     public ICurrencyBox CurrencyBox(int height = 0) => Make(height);
     public IDateBox DateBox(int height = 0) => Make(height);
     public IListView ListView(GBaseView itemView) => new TestControl { ItemView = itemView, Factory = this };
-    public IPage Page(IEnumerable<IControl> controls) => new TestPage();
+    public IPage Page(IEnumerable<IControl> controls) => new TestPage { Controls = controls.ToList() };
     public bool HasHardwareKeyboard() => true;
 }
 
 sealed class TestPage : IPage
 {
+    public List<IControl> Controls;
     public IControl Focus { get; set; }
     public IButton DefaultButton { get; set; }
     public IButton CancelButton { get; set; }
-    public GColor Background { get; set; }
 }
 
 sealed class TestControl : ILabel, ILinkButton, IPasswordBox, IEmailBox, ICurrencyBox, ICheckBox, IDateBox, IListView
