@@ -253,7 +253,7 @@ public class CloudTests
     [InlineData("Yes, using read-only mode", "READ-ONLY MODE")]
     [InlineData("Yes, disabling sync (temporary)", "CLOUD SYNC DISABLED (TEMPORARY)")]
     [InlineData("No", null)]
-    public void ALoginWithTheCloudOutOfReachAsksHowToGoOn(string answer, string banner)
+    public void ALoginWithTheCloudOutOfReachAsksHowToGoOn(string answer, string? banner)
     {
         var cloud = new Cloud();
         using var host = Synced(cloud);
@@ -276,7 +276,7 @@ public class CloudTests
     [InlineData("Local", "Here")]
     [InlineData("Cloud", "There")]
     [InlineData("Cancel", null)]
-    public void WhenBothSidesChangedTheUserChooses(string answer, string kept)
+    public void WhenBothSidesChangedTheUserChooses(string answer, string? kept)
     {
         using var cloud = new Cloud();
         using var host = Synced(cloud);

@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Text;
 using Crypta.Cross;
 using Pelnevik.Cross.UI;
 
@@ -43,10 +42,11 @@ public class MenuTests
         host.Click("Backup to file");
         host.Click("Backup");
         host.Click("Backup to email");
-        Assert.Contains("Bank", Encoding.UTF8.GetString(host.Encryption.Decrypt(host.Desktop.SavedFiles["Database.Crypta"], "secret").Result));
         var (subject, attachments) = Assert.Single(host.Desktop.Mails);
         Assert.Equal("Crypta archive", subject);
         Assert.Equal(File.ReadAllBytes(host.DatabasePath), attachments["Database.Crypta"]);
+        File.WriteAllBytes(host.DatabasePath, host.Desktop.SavedFiles["Database.Crypta"]);
+        Assert.Contains("Bank", host.ReadDatabase("secret"));
 
         host.WriteDatabase("""{"Passwords":[{"t":"Other"}],"MoneyAccounts":[]}""", "other");
         host.Desktop.PickedFile = File.ReadAllBytes(host.DatabasePath);

@@ -13,9 +13,9 @@ namespace Pelnevik.Cross.WPF
             get
             {
                 decimal result;
-                // Dots become commas before parsing under the current culture, so "1.5" reads as
-                // 1.5 only where comma is the decimal separator.
-                decimal.TryParse(this.Text.Replace(".", ","), out result);
+                // A dot is read as the culture's decimal separator, so "1.5" reads as 1.5 in every
+                // culture.
+                decimal.TryParse(this.Text.Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator), out result);
                 return result;
             }
             set

@@ -1,0 +1,8 @@
+namespace Pelnevik.Cross.UI.WPF
+{
+    using Pelnevik.Cross.WPF;
+
+    public class GCurrencyBox : GDecimalBox, ICurrencyBox
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Pelnevik.Cross.UI.WPF
+{
+    public class GEmailBox : GTextBox, IEmailBox
+    {
+    }
+}
