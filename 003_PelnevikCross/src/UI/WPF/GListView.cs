@@ -38,7 +38,7 @@ namespace Pelnevik.Cross.UI.WPF
                     canvas.Height = canvas.Layout(row, e.NewSize.Width, 0);
                 }
             };
-            canvas.MouseLeftButtonUp += (s, e) => this.ItemClicked.Invoke(this.control.Items.IndexOf(canvas));
+            canvas.PreviewMouseLeftButtonUp += (s, e) => this.ItemClicked.Invoke(this.control.Items.IndexOf(canvas));
             this.control.Items.Insert(index, canvas);
         }
 
