@@ -28,6 +28,18 @@ public class CloudTests
         host.Click("Cloud");
     }
 
+    static void CreateAccount(Host host, string me = Me)
+    {
+        Fill(host, me);
+        host.Click("Create account");
+    }
+
+    static void ConfirmWithTheMailedCode(Host host, Cloud cloud)
+    {
+        Fill(host, code: cloud.Code(Me));
+        host.Click("Confirm account");
+    }
+
     /// <summary>
     /// Logged in with sync on for an account that holds this database.
     /// </summary>
@@ -64,10 +76,8 @@ public class CloudTests
         setup.RegisterCloud = true;
         host.Execute(setup.RegisterCommand);
 
-        Fill(host);
-        host.Click("Create account");
-        Fill(host, code: cloud.Code(Me));
-        host.Click("Confirm account");
+        CreateAccount(host);
+        ConfirmWithTheMailedCode(host, cloud);
 
         Confirmed(host, cloud);
     }
@@ -79,10 +89,8 @@ public class CloudTests
         using var host = Host.LoggedIn(Vault);
         OpenCloudMenu(host);
         host.Click("Create account");
-        Fill(host);
-        host.Click("Create account");
-        Fill(host, code: cloud.Code(Me));
-        host.Click("Confirm account");
+        CreateAccount(host);
+        ConfirmWithTheMailedCode(host, cloud);
 
         Confirmed(host, cloud);
     }
@@ -94,10 +102,8 @@ public class CloudTests
         using var host = Host.LoggedIn(Vault);
         OpenCloudMenu(host);
         host.Click("Create account");
-        Fill(host);
-        host.Click("Create account");
-        App.Instance = new App();
-        host.Start();
+        CreateAccount(host);
+        host.Restart();
         host.Login("secret");
 
         OpenCloudMenu(host);
@@ -312,10 +318,8 @@ public class CloudTests
         using var host = Host.LoggedIn(Vault);
         OpenCloudMenu(host);
         host.Click("Create account");
-        Fill(host);
-        host.Click("Create account");
-        Fill(host, me: "new@example.com");
-        host.Click("Create account");
+        CreateAccount(host);
+        CreateAccount(host, "new@example.com");
         Fill(host, me: "new@example.com", code: "000000x");
         host.Click("Confirm account");
         host.Navigation.Back();

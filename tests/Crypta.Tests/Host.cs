@@ -52,6 +52,15 @@ sealed class Host : IDisposable
         return host;
     }
 
+    /// <summary>
+    /// A new start of the program on the same folder.
+    /// </summary>
+    public void Restart()
+    {
+        App.Instance = new App();
+        Start();
+    }
+
     public void Start() => Ui.Run(async () => await App.Instance.Run(Services));
 
     public void Execute(ICommand command, object parameter = null) => Ui.Run(() => command.Execute(parameter));

@@ -84,19 +84,27 @@ public class MenuTests
         Assert.True(host.View<LoginView>().ViewModel.FromLogout);
     }
 
-    [Fact]
-    public void WindowsHelloIsOfferedAfterALoginThenUnlocksAndIsDisabledFromTheMenu()
+    /// <summary>
+    /// Windows Hello, offered after a password login in mode Ask, is enabled.
+    /// </summary>
+    static Host WindowsHelloEnabledAtLogin()
     {
-        using var host = new Host();
+        var host = new Host();
         host.Biometric.Supported = true;
         host.WriteDatabase(Vault, "secret");
         host.Start();
         host.Messages.Answers.Enqueue("Enable Windows Hello");
         host.Login("secret");
+        return host;
+    }
+
+    [Fact]
+    public void WindowsHelloIsOfferedAfterALoginThenUnlocksAndIsDisabledFromTheMenu()
+    {
+        using var host = WindowsHelloEnabledAtLogin();
         Assert.Equal("secret", host.Biometric.Keys["CryptaMasterPassword"]);
 
-        App.Instance = new App();
-        host.Start();
+        host.Restart();
         host.View<ItemsView>();
         host.Click("Logout");
         host.Click("Login using Windows Hello");
@@ -115,16 +123,10 @@ public class MenuTests
     [Fact]
     public void AWindowsHelloErrorFallsBackToAsk()
     {
-        using var host = new Host();
-        host.Biometric.Supported = true;
-        host.WriteDatabase(Vault, "secret");
-        host.Start();
-        host.Messages.Answers.Enqueue("Enable Windows Hello");
-        host.Login("secret");
+        using var host = WindowsHelloEnabledAtLogin();
         host.Biometric.Failure = new Exception("No finger");
 
-        App.Instance = new App();
-        host.Start();
+        host.Restart();
 
         Assert.Equal("An error occured using Windows Hello: No finger. Please enter it again.", host.Messages.Texts.Last());
         Assert.Equal(Configuration.BiometricAuthorizationMode.Ask, App.Instance.Configuration.AuthorizationMode);

@@ -13,7 +13,7 @@ namespace Pelnevik.Cross.UI.WPF
         private ListBox control;
 
         public GEvent ItemClicked { get; } = new GEvent();
-        public GBaseView ItemView { get; private set; }
+        public GBaseView ItemView { get; }
 
         public GListView(GFactory factory, GBaseView itemView)
         {
