@@ -216,7 +216,7 @@ namespace Crypta.Cross
 		{
 			if (await Context.DatabaseExists())
 			{
-				NavigationService.Navigate(new LoginView(new LoginViewModel(fromLogout)));
+				NavigationService.Navigate(new LoginView(new LoginViewModel(fromLogout)), false, null);
 			}
 			else
 			{

@@ -82,6 +82,9 @@ public class MenuTests
         host.Click("Logout");
         Assert.Equal("", App.Instance.Password);
         Assert.True(host.View<LoginView>().ViewModel.FromLogout);
+        Assert.False(host.Navigation.CanGoBack());
+        Ui.Run(host.Navigation.Back);
+        host.View<LoginView>();
     }
 
     /// <summary>
