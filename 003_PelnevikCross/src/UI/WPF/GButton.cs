@@ -9,7 +9,7 @@ namespace Pelnevik.Cross.UI.WPF
 
         public GButton(string text)
         {
-            this.NativeControl = this.Control = new Button() { Content = text };
+            this.NativeControl = this.Control = new Button() { Content = new TextBlock() { Text = text } };
             this.Control.Click += (s, e) => this.Clicked.Invoke(null);
         }
     }

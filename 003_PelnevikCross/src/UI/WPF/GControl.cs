@@ -43,7 +43,7 @@ namespace Pelnevik.Cross.UI.WPF
         {
             set
             {
-                this.NativeControl.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
+                this.NativeControl.Visibility = value ? Visibility.Visible : Visibility.Hidden;
             }
         }
 
