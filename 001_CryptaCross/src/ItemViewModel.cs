@@ -68,13 +68,11 @@ namespace Crypta.Cross
 			CopyPasswordCommand = CatchCommand(async () => await Copy(Item.Password));
 			GeneratePasswordCommand = CatchCommand(async () => await GeneratePassword());
 			ShowPasswordCommand = new GCommand(() => Status |= StatusEnum.ShowPassword);
-			// XOR clears the bit only if it is set; pressed while hidden, it would show the
-			// password instead.
-			HidePasswordCommand = new GCommand(() => Status ^= StatusEnum.ShowPassword);
+			HidePasswordCommand = new GCommand(() => Status &= ~StatusEnum.ShowPassword);
 			CopyPinCommand = CatchCommand(async () => await Copy(Item.Pin));
 			GeneratePinCommand = CatchCommand(async () => await GeneratePin());
 			ShowPinCommand = new GCommand(() => Status |= StatusEnum.ShowPin);
-			HidePinCommand = new GCommand(() => Status ^= StatusEnum.ShowPin);
+			HidePinCommand = new GCommand(() => Status &= ~StatusEnum.ShowPin);
 			CopyUrlCommand = CatchCommand(async () => await Copy(Item.Url));
 			OpenUrlCommand = CatchCommand(async () => await Open(Item.Url));
 			CopyNotesCommand = CatchCommand(async () => await Copy(Item.Notes));
@@ -131,7 +129,19 @@ namespace Crypta.Cross
 				Item.CopyTo(sourceItem);
 			}
 
-			await SaveItems();
+			try
+			{
+				await SaveItems();
+			}
+			catch
+			{
+				// A new item that was not saved leaves the list again, so Save can be retried.
+				if (sourceItem == null)
+				{
+					Context.Database.Passwords.Remove(Item);
+				}
+				throw;
+			}
 			NavigationService.Back();
 		}
 

@@ -47,8 +47,6 @@ namespace Crypta.Cross
             MenuCommand = new GCommand(async () => await Menu());
             MoneyAccountsCommand = CatchCommand(NavigateToMoneyAccounts);
             SearchChangedCommand = new GCommand(async () => await StartSearch());
-            Context.Database.Passwords.CollectionChanged += OnCollectionChanged;
-            Context.Database.Passwords.ItemChanged += OnItemChanged;
         }
 
         /// <summary>
@@ -57,6 +55,12 @@ namespace Crypta.Cross
         /// </summary>
         public async Task StartSearch()
         {
+            // The handlers follow the database while the screen shows: detached first, so that a
+            // repeated search does not attach them twice, and by StopSearch when the screen goes.
+            Context.Database.Passwords.CollectionChanged -= OnCollectionChanged;
+            Context.Database.Passwords.ItemChanged -= OnItemChanged;
+            Context.Database.Passwords.CollectionChanged += OnCollectionChanged;
+            Context.Database.Passwords.ItemChanged += OnItemChanged;
             cts.Cancel();
             cts = new CancellationTokenSource();
             var cancellationToken = cts.Token;
@@ -75,6 +79,8 @@ namespace Crypta.Cross
         public Task StopSearch()
         {
             cts.Cancel();
+            Context.Database.Passwords.CollectionChanged -= OnCollectionChanged;
+            Context.Database.Passwords.ItemChanged -= OnItemChanged;
             return Task.FromResult(0);
         }
 
@@ -116,10 +122,15 @@ namespace Crypta.Cross
 
         /// <summary>
         /// Inserts before the first item whose title sorts after this one, keeping equal titles in
-        /// arrival order. With no such item, it appends at the end.
+        /// arrival order. With no such item, it appends at the end. An item that does not match the
+        /// search, on its title and password, is left out.
         /// </summary>
         void AddItem(Item item)
         {
+            if (!SmartSearch.SmartMatch(item.Title + " " + item.Password, Search))
+            {
+                return;
+            }
             var next = Items.FirstOrDefault(x => string.Compare(x.Title, item.Title) > 0);
             if (next == null)
             {

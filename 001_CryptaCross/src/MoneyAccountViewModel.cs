@@ -102,7 +102,19 @@ namespace Crypta.Cross
                 // re-sorts on a title change.
                 Item.CopyTo(sourceItem);
             }
-            await SaveItems();
+            try
+            {
+                await SaveItems();
+            }
+            catch
+            {
+                // A new account that was not saved leaves the list again, so Save can be retried.
+                if (sourceItem is null)
+                {
+                    Context.Database.MoneyAccounts.Remove(Item);
+                }
+                throw;
+            }
             NavigationService.Back();
         }
 

@@ -12,7 +12,7 @@ namespace Crypta.Cross
 {
     /// <summary>
     /// Keeps Items as a filtered, title-ordered view of the database accounts and follows database
-    /// changes while alive.
+    /// changes while its screen shows.
     /// </summary>
     internal class MoneyAccountsViewModel : BaseViewModel
     {
@@ -57,15 +57,18 @@ namespace Crypta.Cross
             {
                 await StartSearch();
             });
-            // These handlers keep Items in step with edits made on other screens without a full
-            // rebuild.
-            Context.Database.MoneyAccounts.CollectionChanged += OnCollectionChanged;
-            Context.Database.MoneyAccounts.ItemChanged += OnItemChanged;
         }
 
         CancellationTokenSource cts = new CancellationTokenSource();
         public async Task StartSearch()
         {
+            // These handlers keep Items in step with the database while the screen shows; they are
+            // detached first so that a repeated search does not attach them twice, and StopSearch
+            // detaches them when the screen goes away.
+            Context.Database.MoneyAccounts.CollectionChanged -= OnCollectionChanged;
+            Context.Database.MoneyAccounts.ItemChanged -= OnItemChanged;
+            Context.Database.MoneyAccounts.CollectionChanged += OnCollectionChanged;
+            Context.Database.MoneyAccounts.ItemChanged += OnItemChanged;
             // Cancelling the previous token stops an earlier filter loop before Items is cleared
             // and refilled.
             cts.Cancel();
@@ -88,6 +91,8 @@ namespace Crypta.Cross
         public Task StopSearch()
         {
             cts.Cancel();
+            Context.Database.MoneyAccounts.CollectionChanged -= OnCollectionChanged;
+            Context.Database.MoneyAccounts.ItemChanged -= OnItemChanged;
             return Task.FromResult(0);
         }
 
@@ -129,6 +134,11 @@ namespace Crypta.Cross
 
         void AddItem(MoneyAccount item)
         {
+            // An account that does not match the search stays out of the list.
+            if (!SmartSearch.SmartMatch(item.Title, Search))
+            {
+                return;
+            }
             // Inserts before the first title that sorts after the new one, keeping
             // culture-sensitive order; if none does, it goes at the end.
             var pos = Items.FirstOrDefault(x => string.Compare(x.Title, item.Title) > 0);

@@ -78,7 +78,20 @@ internal class MoneyOperationViewModel : BaseViewModel {
             Item.CopyTo(sourceItem);
             account.Balance += Item.Amount;
         }
-        await SaveItems();
+        try {
+            await SaveItems();
+        }
+        catch {
+            // Undoes what a retry of Save would repeat: a new operation leaves the list and the
+            // balance again, and an expense's amount gets its sign back.
+            if(sourceItem == null) {
+                account.Operations.Remove(Item);
+                account.Balance -= Item.Amount;
+            }
+            if(!Add)
+                Item.Amount = -Item.Amount;
+            throw;
+        }
         NavigationService.Back();
     }
 

@@ -42,11 +42,6 @@ namespace Crypta.Cross
 
         private CancellationTokenSource cts = new();
 
-        /// <summary>
-        /// The handlers stay attached to Account after this screen goes away, so detaching first
-        /// keeps a second view model for the same account from adding duplicate handlers of the
-        /// same instance.
-        /// </summary>
         public MoneyOperationsViewModel(MoneyAccount account)
         {
             this.Account = account;
@@ -62,7 +57,15 @@ namespace Crypta.Cross
             MoneyAccountsCommand = CatchCommand(async () => await NavigateToMoneyAccounts());
             PasswordsCommand = CatchCommand(async () => await NavigateToPasswords());
             SearchChangedCommand = new GCommand(async () => await StartSearch());
+        }
 
+        /// <summary>
+        /// Rebuilds Items from scratch on every search change; cancelling the previous source makes
+        /// an older run stop adding once a newer one has begun. The handlers follow Account while
+        /// the screen shows; StopSearch detaches them when it goes away.
+        /// </summary>
+        public async Task StartSearch()
+        {
             // Unsubscribe first, since Collection can be subscribed several times
             Account.PropertyChanged -= OnPropertyChanged;
             Account.Operations.CollectionChanged -= OnCollectionChanged;
@@ -71,14 +74,7 @@ namespace Crypta.Cross
             Account.PropertyChanged += OnPropertyChanged;
             Account.Operations.CollectionChanged += OnCollectionChanged;
             Account.Operations.ItemChanged += OnItemChanged;
-        }
 
-        /// <summary>
-        /// Rebuilds Items from scratch on every search change; cancelling the previous source makes
-        /// an older run stop adding once a newer one has begun.
-        /// </summary>
-        public async Task StartSearch()
-        {
             cts.Cancel();
             cts = new CancellationTokenSource();
             var token = cts.Token;
@@ -103,6 +99,9 @@ namespace Crypta.Cross
         public Task StopSearch()
         {
             cts.Cancel();
+            Account.PropertyChanged -= OnPropertyChanged;
+            Account.Operations.CollectionChanged -= OnCollectionChanged;
+            Account.Operations.ItemChanged -= OnItemChanged;
             return Task.FromResult(0);
         }
 
@@ -147,10 +146,13 @@ namespace Crypta.Cross
         /// <summary>
         /// Keeps Items in descending date order: the item goes in before the first entry that is
         /// not newer, so among equal dates the newest insert comes first. Example: dates 5, 3, 1
-        /// with 3 inserted gives 5, 3(new), 3, 1. Items added this way skip the search filter.
+        /// with 3 inserted gives 5, 3(new), 3, 1. An item that does not match the search is left
+        /// out.
         /// </summary>
         private void AddItem(MoneyOperation item)
         {
+            if (!SmartSearch.SmartMatch(item.Title, Search))
+                return;
             var before = Items.FirstOrDefault(x => x.Date <= item.Date);
             if (before == null)
                 Items.Add(item);

@@ -84,6 +84,11 @@ sealed class Host : IDisposable
     public void WriteDatabase(string json, string password) =>
         File.WriteAllBytes(DatabasePath, Encryption.Encrypt(Encoding.UTF8.GetBytes(json), password).Result);
 
+    /// <summary>
+    /// Holds the database file open, as another program may, so that saving it fails meanwhile.
+    /// </summary>
+    public IDisposable LockDatabase() => File.Open(DatabasePath, FileMode.Open, FileAccess.Read, FileShare.None);
+
     public string ReadDatabase(string password) =>
         Encoding.UTF8.GetString(Encryption.Decrypt(File.ReadAllBytes(DatabasePath), password).Result);
 

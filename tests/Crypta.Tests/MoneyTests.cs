@@ -47,8 +47,11 @@ public class MoneyTests
         account.Item.Title = "cash";
         host.Execute(account.SaveCommand);
         account.Item.Title = "Savings";
+        using (host.LockDatabase())
+            host.Execute(account.SaveCommand);
         host.Execute(account.SaveCommand);
-        Assert.Equal(new[] { "The title cannot be empty.", "The title 'cash' is already present." }, host.Messages.Texts);
+        Assert.Equal(new[] { "The title cannot be empty.", "The title 'cash' is already present." }, host.Messages.Texts.Take(2));
+        Assert.Equal(3, host.Messages.Texts.Count);
         Assert.Equal(new[] { "bank", "Cash", "Savings" }, Titles(host));
 
         var cash = OpenCash(host);
@@ -65,12 +68,16 @@ public class MoneyTests
         host.Click("Delete");
         Assert.Equal(new[] { "bank", "Savings" }, Titles(host));
         Assert.DoesNotContain("Wallet", host.ReadDatabase("secret"));
+        // The first list's screen is gone, so it no longer follows the accounts.
+        Assert.Equal(3, accounts.Items.Count);
     }
 
     [Fact]
     public void OperationsAreNewestFirstAndTheBalanceFollowsEachChange()
     {
         using var host = OpenMoney();
+        var gone = OpenCash(host);
+        host.Navigation.Back();
         var cash = OpenCash(host);
         Assert.Equal(new[] { "Food, drinks", "Salary" }, cash.Items.Select(x => x.Title));
         Assert.Equal(70m, cash.Account.Balance);
@@ -81,6 +88,7 @@ public class MoneyTests
         operation.Item.Amount = 50;
         host.Execute(operation.SaveCommand);
         Assert.Equal(120m, cash.Account.Balance);
+        Assert.Equal(2, gone.Items.Count);
 
         host.Click("Subtract");
         operation = host.View<MoneyOperationView>().ViewModel;
@@ -90,8 +98,11 @@ public class MoneyTests
         host.Execute(operation.SaveCommand);
         operation.Item.Title = "Rent";
         operation.Item.Amount = 20;
+        using (host.LockDatabase())
+            host.Execute(operation.SaveCommand);
         host.Execute(operation.SaveCommand);
-        Assert.Equal(new[] { "The date cannot be empty.", "The title cannot be empty." }, host.Messages.Texts);
+        Assert.Equal(new[] { "The date cannot be empty.", "The title cannot be empty." }, host.Messages.Texts.Take(2));
+        Assert.Equal(3, host.Messages.Texts.Count);
         Assert.Equal(new[] { "Gift", "Rent", "Food, drinks", "Salary" }, cash.Items.Select(x => x.Title));
         Assert.Equal(100m, cash.Account.Balance);
 

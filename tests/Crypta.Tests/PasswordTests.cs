@@ -86,9 +86,12 @@ public class PasswordTests
         host.Execute(item.SaveCommand);
         item.Item.Title = "Phone";
         item.Item.Password = "pw";
+        using (host.LockDatabase())
+            host.Execute(item.SaveCommand);
         host.Execute(item.SaveCommand);
 
-        Assert.Equal(new[] { "The title cannot be empty.", "The title 'BANK' is already present." }, host.Messages.Texts);
+        Assert.Equal(new[] { "The title cannot be empty.", "The title 'BANK' is already present." }, host.Messages.Texts.Take(2));
+        Assert.Equal(3, host.Messages.Texts.Count);
         Assert.Equal(new[] { "bank", "Car", "Mail", "Phone" }, Titles(host));
         Assert.Contains("{\"t\":\"Phone\",\"u\":\"\",\"p\":\"pw\"", host.ReadDatabase("secret"));
     }
