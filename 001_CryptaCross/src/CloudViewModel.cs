@@ -210,8 +210,12 @@ namespace Crypta.Cross
         {
             await new GCloudSpaceService(Context.HttpFactory, Username, OldPassword).ChangePassword(Password);
 
-            Context.Configuration.CloudPassword = Password;
-            await Context.SaveConfiguration();
+            // Another account's password is not stored with the stored account's username.
+            if (!Context.Configuration.IsCloud() || Context.Configuration.CloudUsername == Username)
+            {
+                Context.Configuration.CloudPassword = Password;
+                await Context.SaveConfiguration();
+            }
 
             // If no cloud account was set up yet, this one is adopted; an existing username is
             // left alone.
@@ -255,8 +259,12 @@ namespace Crypta.Cross
         {
             await new GCloudSpaceService(Context.HttpFactory, true).ConfirmResetPassword(Username, Password, Token);
 
-            Context.Configuration.CloudPassword = Password;
-            await Context.SaveConfiguration();
+            // Another account's password is not stored with the stored account's username.
+            if (!Context.Configuration.IsCloud() || Context.Configuration.CloudUsername == Username)
+            {
+                Context.Configuration.CloudPassword = Password;
+                await Context.SaveConfiguration();
+            }
 
             if (!Context.Configuration.IsCloud())
             {

@@ -9,6 +9,7 @@ public class CloudTests
 {
     const string Vault = """{"Passwords":[{"t":"Bank","p":"1234"}],"MoneyAccounts":[]}""";
     const string Me = "me@example.com";
+    const string You = "you@example.com";
 
     static Configuration Settings => App.Instance.Configuration;
 
@@ -26,6 +27,15 @@ public class CloudTests
     {
         host.Click("Menu");
         host.Click("Cloud");
+    }
+
+    /// <summary>
+    /// Back through the history to the form of this status, as the user can.
+    /// </summary>
+    static void BackTo(Host host, CloudViewModel.StatusEnum status)
+    {
+        while (host.Navigation.CanGoBack() && (host.Navigation.View as CloudView)?.ViewModel.Status != status)
+            host.Navigation.Back();
     }
 
     static void CreateAccount(Host host, string me = Me)
@@ -194,6 +204,18 @@ public class CloudTests
 
         Assert.Equal("new", Settings.CloudPassword);
         Assert.NotNull(cloud.Download(Me, "new"));
+
+        cloud.Account(You, "yours");
+        OpenCloudMenu(host);
+        host.Click("Logout (me@example.com)");
+        OpenCloudMenu(host);
+        host.Click("Login");
+        Fill(host, You, "yours");
+        host.Click("Login");
+        BackTo(host, CloudViewModel.StatusEnum.ChangePassword);
+        Fill(host, password: "newer", old: "new");
+        host.Click("Change password");
+        Assert.Equal((You, "yours"), (Settings.CloudUsername, Settings.CloudPassword));
     }
 
     [Fact]
@@ -211,6 +233,14 @@ public class CloudTests
         host.Click("Change password");
 
         Confirmed(host, cloud);
+
+        cloud.Account(You, "lost");
+        BackTo(host, CloudViewModel.StatusEnum.PreResetPassword);
+        Fill(host, You);
+        host.Click("Reset password");
+        Fill(host, You, "yours", code: cloud.Code(You));
+        host.Click("Change password");
+        Assert.Equal((Me, "cloud"), (Settings.CloudUsername, Settings.CloudPassword));
     }
 
     [Fact]
