@@ -127,7 +127,7 @@ namespace Crypta.Cross
 		{
 			using (LongTask("Restoring from cloud..."))
 			{
-				if (await RestoreFromCloud(true))
+				if (await RestoreFromCloud(true, true))
 				{
 					await NavigateToLogin();
 				}

@@ -103,13 +103,12 @@ namespace Crypta.Cross
         {
             var x = base.GetPage(f);
 
-            // IsEnabled is checked, not IsVisible, so a hidden but enabled box such as oldPassword
-            // outside ChangePassword can still take focus.
+            // oldPassword shows only in ChangePassword, so elsewhere it is passed over.
             if (username.IsEnabled)
             {
                 x.Focus = username;
             }
-            else if (oldPassword.IsEnabled)
+            else if (oldPassword.IsEnabled && GetControlList().Contains(oldPassword))
             {
                 x.Focus = oldPassword;
             }

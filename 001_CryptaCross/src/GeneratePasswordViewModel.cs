@@ -79,17 +79,20 @@ namespace Crypta.Cross
                 pos.Add(i);
             }
             List<int> next = new List<int>();
-            // The bound stops at Size so the pick below never runs out of free slots. With Size 2,
-            // only lowercase and uppercase are guaranteed.
-            for (int i = 1; i <= Math.Min(4, Size); i++)
+            // Every enabled kind can be drawn, but a slot is guaranteed only while one is free.
+            // With Size 2, only the first two enabled kinds are guaranteed.
+            for (int i = 1; i <= 4; i++)
             {
                 if (IsEnabled(i))
                 {
                     next.Add(i);
-                    // Removing the chosen slot keeps a later kind from overwriting it.
-                    int pick = RandomNumberGenerator.GetInt32(pos.Count);
-                    chars[pos[pick]] = i;
-                    pos.RemoveAt(pick);
+                    if (pos.Count > 0)
+                    {
+                        // Removing the chosen slot keeps a later kind from overwriting it.
+                        int pick = RandomNumberGenerator.GetInt32(pos.Count);
+                        chars[pos[pick]] = i;
+                        pos.RemoveAt(pick);
+                    }
                 }
             }
             // Without this check an empty kind list would make GetInt32 fail below, and any zero
