@@ -111,7 +111,7 @@ sealed class TestNavigation(TestFactory factory) : INavigationService
 
     public void Navigate(GBaseView view, bool canGoBack = true, ICommand forwardCommand = null)
     {
-        if (canGoBack)
+        if (canGoBack && View != null)
             history.Add((View, forward));
         else
             history.Clear();

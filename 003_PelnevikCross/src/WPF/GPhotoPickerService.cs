@@ -47,25 +47,29 @@ namespace Pelnevik.Cross.WPF
 
                     w = (int)(w * scale);
                     h = (int)(h * scale);
-                    result = CreateJpeg(CreateBitmapImage(new Bitmap(img, new Size(w, h))));
+                    using (var bitmap = new Bitmap(img, new Size(w, h)))
+                    {
+                        result = CreateJpeg(CreateBitmapImage(bitmap), quality);
+                    }
                 }
             }
 
             return result;
         }
 
+        /// <summary>
+        /// The stream is left open: the image reads from it for as long as it is used.
+        /// </summary>
         private static Image CreateImage(byte[] data)
         {
-            using (var m = new MemoryStream(data))
-            {
-                return Image.FromStream(m);
-            }
+            var m = new MemoryStream(data);
+            return Image.FromStream(m);
         }
 
-        private static byte[] CreateJpeg(BitmapImage imageC)
+        private static byte[] CreateJpeg(BitmapImage imageC, int quality)
         {
             MemoryStream ms = new MemoryStream();
-            var encoder = new JpegBitmapEncoder();
+            var encoder = new JpegBitmapEncoder() { QualityLevel = quality };
             encoder.Frames.Add(BitmapFrame.Create(imageC));
             encoder.Save(ms);
             return ms.ToArray();

@@ -164,12 +164,11 @@ namespace Pelnevik.Cross.UI.WPF
         }
 
         /// <summary>
-        /// Map children also hold the user pin, so this index matches pins only while no user pin
-        /// sits before the removed pin.
+        /// Map children also hold the user pin, so the pin is removed by itself, not by index.
         /// </summary>
         public void Remove(int index)
         {
-            this.map.Children.RemoveAt(index);
+            this.map.Children.Remove(this.pins[index]);
             this.pins.RemoveAt(index);
         }
     }

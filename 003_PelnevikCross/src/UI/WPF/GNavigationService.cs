@@ -36,10 +36,10 @@ namespace Pelnevik.Cross.UI.WPF
 
         public async void Navigate(GBaseView view, bool canGoBack, System.Windows.Input.ICommand forwardCommand)
         {
-            if (canGoBack)
+            if (canGoBack && this.viewInfo != null)
             {
-                // The current view is pushed before being replaced; on the first navigation this
-                // pushes null.
+                // The current view is pushed before being replaced; on the first navigation there
+                // is none.
                 this.views.Add(this.viewInfo);
             }
             else

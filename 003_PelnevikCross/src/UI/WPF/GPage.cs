@@ -74,9 +74,9 @@ namespace Pelnevik.Cross.UI.WPF
         {
             get 
             {
-                // Reads the window background while the setter writes the canvas background, so a
-                // set value is not read back here; a non-solid window brush throws.
-                var b = this.window.Background as System.Windows.Media.SolidColorBrush;
+                // Reads the canvas background that the setter writes; until one is set, the window
+                // background shows through. A non-solid brush throws.
+                var b = (this.canvas.Background ?? this.window.Background) as System.Windows.Media.SolidColorBrush;
                 return GControl.FromNativeControl(b.Color);
             }
             set

@@ -14,10 +14,11 @@ namespace Pelnevik.Cross.UI.WPF
         public GSwitch(string onText, string offText)
             : base("")
         {
-            // OffText is set last, so the label starts with the off text whatever the initial
-            // state.
+            // The label shows the on text while the switch is on, else the off text.
             this.OnText = onText;
             this.OffText = offText;
+            this.control.Checked += (s, e) => this.Text = this.onText;
+            this.control.Unchecked += (s, e) => this.Text = this.offText;
             // Changed is raised on user clicks only, not when IsOn is set in code.
             this.control.Click += delegate (object s, RoutedEventArgs e)
             {
@@ -36,12 +37,9 @@ namespace Pelnevik.Cross.UI.WPF
             set
             {
                 this.onText = value;
-                this.Text = value;
+                this.Text = this.IsOn ? this.onText : this.offText;
             }
         }
-        /// <summary>
-        /// Both setters overwrite the same label, so the last one assigned is what is shown.
-        /// </summary>
         public string OffText
         {
             get
@@ -51,7 +49,7 @@ namespace Pelnevik.Cross.UI.WPF
             set
             {
                 this.offText = value;
-                this.Text = value;
+                this.Text = this.IsOn ? this.onText : this.offText;
             }
         }
         public bool IsOn
