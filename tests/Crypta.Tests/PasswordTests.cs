@@ -86,6 +86,7 @@ public class PasswordTests
         host.Execute(item.SaveCommand);
         item.Item.Title = "Phone";
         item.Item.Password = "pw";
+        item.Item.Notes = new string('n', 48);
         using (host.LockDatabase())
             host.Execute(item.SaveCommand);
         host.Execute(item.SaveCommand);
@@ -94,6 +95,13 @@ public class PasswordTests
         Assert.Equal(3, host.Messages.Texts.Count);
         Assert.Equal(new[] { "bank", "Car", "Mail", "Phone" }, Titles(host));
         Assert.Contains("{\"t\":\"Phone\",\"u\":\"\",\"p\":\"pw\"", host.ReadDatabase("secret"));
+
+        // Repeated text leaves no repeated block in the file, and the same vault saved again differs.
+        var saved = File.ReadAllBytes(host.DatabasePath);
+        var blocks = saved.Chunk(16).Select(Convert.ToHexString).ToArray();
+        Assert.Equal(blocks.Distinct(), blocks);
+        Ui.Run(async () => await App.Instance.SaveDatabase("secret"));
+        Assert.NotEqual(saved, File.ReadAllBytes(host.DatabasePath));
     }
 
     [Fact]

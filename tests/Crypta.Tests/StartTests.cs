@@ -62,11 +62,18 @@ public class StartTests
         Assert.Equal(CloudViewModel.StatusEnum.PreRegister, host.View<CloudView>().ViewModel.Status);
     }
 
-    [Fact]
-    public void LoginWithTheMasterPasswordOpensThePasswordsList()
+    // Vault as the encryption wrote it before it took a salt, an IV and a MAC.
+    const string OldFile = "d47d30e+f7XA4WBrKaHjaRpm3E6qcgW3frcm/lP11SGPQ2KimhMt0s6M1EWYvMO/H8Ym4owH2Gf4WgTTwERg6w==";
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void LoginWithTheMasterPasswordOpensThePasswordsList(bool oldFile)
     {
         using var host = new Host();
         host.WriteDatabase(Vault, "secret");
+        if (oldFile)
+            File.WriteAllBytes(host.DatabasePath, Convert.FromBase64String(OldFile));
         host.Start();
         var login = host.View<LoginView>().ViewModel;
 
