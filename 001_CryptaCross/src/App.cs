@@ -24,7 +24,7 @@ namespace Crypta.Cross
 
         internal string Version = "Version 2.3.1 of 28 May 2025";
         internal string CopyrightYears = "2017-2025";
-        internal string PrivacyUrls = "https://www.landevik.example/crypta/contract-en.html";
+        internal string PrivacyUrl = "https://www.landevik.example/crypta/contract-en.html";
 
         internal string OkText = "OK";
         internal string CancelText = "Cancel";
@@ -129,8 +129,8 @@ namespace Crypta.Cross
 
         internal void DisplayWelcomeWizard(INavigationService navigationService)
         {
-            var text1 = "Welcome to Crypta";
-            var text =
+            var title1 = "Welcome to Crypta";
+            var text1 =
 """
 Write your passwords and manage your money here and you'll never forget them!
 
@@ -138,10 +138,10 @@ All data are encrypted and stored on your device and nobody can read them, neith
 
 
 """;
-            var page1 = new GSimpleView(ServiceProvider, text1, text);
+            var page1 = new GSimpleView(ServiceProvider, title1, text1);
 
-            var text21 = "How to begin";
-            var text22 =
+            var title2 = "How to begin";
+            var text2 =
 """
 To enter the app you will need a master password and only you will be able to display or change the data.
 
@@ -151,10 +151,10 @@ All data are encrypted using your master password.
 
 Remember that if you forget your master password you will not be able to decrypt your data.
 """;
-            var page2 = new GSimpleView(ServiceProvider, text21, text22);
+            var page2 = new GSimpleView(ServiceProvider, title2, text2);
 
-            var text31 = "Landevik Cloud";
-            var text32 =
+            var title3 = "Landevik Cloud";
+            var text3 =
 """
 Using our Landevik Cloud free and optional service you will be able to backup your passwords and restore them to this device or to another device.
 
@@ -162,7 +162,7 @@ The service will use an email address as account name and a password. This passw
 
 
 """;
-            var page3 = new GSimpleView(ServiceProvider, text31, text32);
+            var page3 = new GSimpleView(ServiceProvider, title3, text3);
             var registerView = new RegisterView(new RegisterViewModel());
 
 
@@ -221,8 +221,7 @@ The service will use an email address as account name and a password. This passw
         internal async Task<bool> DatabaseExists()
         {
             var storageService = GetStorageService();
-            var exists = await storageService.FileExists(DatabaseFilename);
-            return exists;
+            return await storageService.FileExists(DatabaseFilename);
         }
 
         internal async Task SaveConfiguration()
@@ -249,31 +248,29 @@ The service will use an email address as account name and a password. This passw
             }
         }
 
-        private async Task<string> Encrypt(string x)
+        private async Task<string> Encrypt(string text)
         {
             // Empty stays empty rather than being encrypted. Decrypt mirrors this, so an unset
             // cloud password round-trips as "".
-            if (x == "")
+            if (text == "")
             {
                 return "";
             }
 
             var encryptionService = this.ServiceProvider.UseService<IEncryptionService>();
-            var xx = Convert.ToBase64String(await encryptionService.Encrypt(Encoding.UTF8.GetBytes(x), key));
-            return xx;
+            return Convert.ToBase64String(await encryptionService.Encrypt(Encoding.UTF8.GetBytes(text), key));
         }
 
-        private async Task<string> Decrypt(string x)
+        private async Task<string> Decrypt(string text)
         {
-            if (x == "")
+            if (text == "")
             {
                 return "";
             }
 
             var encryptionService = this.ServiceProvider.UseService<IEncryptionService>();
-            var xx = await encryptionService.Decrypt(Convert.FromBase64String(x), key);
-            var s = Encoding.UTF8.GetString(xx, 0, xx.Length);
-            return s;
+            var data = await encryptionService.Decrypt(Convert.FromBase64String(text), key);
+            return Encoding.UTF8.GetString(data, 0, data.Length);
         }
 
         private IStorageService GetStorageService()
@@ -327,8 +324,7 @@ The service will use an email address as account name and a password. This passw
         internal async Task<bool> LoadDatabase(string password)
         {
             var data = await LoadDatabase();
-            var converted = await LoadDatabase(data, password);
-            return converted;
+            return await LoadDatabase(data, password);
         }
 
         internal Task<byte[]> LoadDatabase()
@@ -342,12 +338,12 @@ The service will use an email address as account name and a password. This passw
             var converted = false;
 
             var encryptionService = this.ServiceProvider.UseService<IEncryptionService>();
-            byte[] x = null;
+            byte[] decrypted = null;
             string content = "";
             try
             {
-                x = await encryptionService.Decrypt(data, password);
-                content = Encoding.UTF8.GetString(x, 0, x.Length);
+                decrypted = await encryptionService.Decrypt(data, password);
+                content = Encoding.UTF8.GetString(decrypted, 0, decrypted.Length);
             }
             catch
             {
@@ -422,9 +418,7 @@ The service will use an email address as account name and a password. This passw
         {
             var json = JsonConvert.SerializeObject(this.Database);
             var encryptionService = this.ServiceProvider.UseService<IEncryptionService>();
-            var x = Encoding.UTF8.GetBytes(json);
-            var data = await encryptionService.Encrypt(x, password);
-            return data;
+            return await encryptionService.Encrypt(Encoding.UTF8.GetBytes(json), password);
 
         }
 

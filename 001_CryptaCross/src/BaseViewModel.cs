@@ -101,7 +101,7 @@ namespace Crypta.Cross
 
 		private async Task About()
 		{
-			GAboutViewModel vm = new GAboutViewModel(App.Instance.ServiceProvider, Title, App.Instance.Version, App.Instance.CopyrightYears, App.Instance.PrivacyUrls);
+			GAboutViewModel vm = new GAboutViewModel(App.Instance.ServiceProvider, Title, App.Instance.Version, App.Instance.CopyrightYears, App.Instance.PrivacyUrl);
 			App.Instance.ServiceProvider.UseService<INavigationService>().Navigate(new GAboutView(vm), true, null);
 			await Task.FromResult(0);
 		}

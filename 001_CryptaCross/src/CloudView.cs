@@ -70,7 +70,7 @@ namespace Crypta.Cross
             Bindings.Add(nameof(CloudViewModel.Token), token, () => ViewModel.Token, x => ViewModel.Token = x);
             Bindings.Add(ok.Clicked, ViewModel.OkCommand);
             Bindings.Add(cancel.Clicked, ViewModel.CancelCommand);
-            Bindings.Add(resetPassword.Clicked, ViewModel.resetPassword);
+            Bindings.Add(resetPassword.Clicked, ViewModel.ResetPasswordCommand);
             // Runs when Status changes, so visibility always mirrors GetControlList; any control
             // added to a status list must also get a visibility line here.
             Bindings.Add(nameof(CloudViewModel.Status), obj =>
@@ -101,30 +101,30 @@ namespace Crypta.Cross
         /// </summary>
         public override IPage GetPage(IFactory f)
         {
-            var x = base.GetPage(f);
+            var page = base.GetPage(f);
 
             // oldPassword shows only in ChangePassword, so elsewhere it is passed over.
             if (username.IsEnabled)
             {
-                x.Focus = username;
+                page.Focus = username;
             }
             else if (oldPassword.IsEnabled && GetControlList().Contains(oldPassword))
             {
-                x.Focus = oldPassword;
+                page.Focus = oldPassword;
             }
             else if (password.IsEnabled)
             {
-                x.Focus = password;
+                page.Focus = password;
             } else
             {
-                x.Focus = token;
+                page.Focus = token;
             }
                 
             // Enter triggers OK in every status.
-            x.DefaultButton = ok;
+            page.DefaultButton = ok;
 
 
-            return x;
+            return page;
         }
 
 

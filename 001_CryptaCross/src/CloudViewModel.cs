@@ -27,7 +27,7 @@ namespace Crypta.Cross
         public StatusEnum Status { get => _status; set => Set(ref _status, value); }
 
         public ICommand OkCommand;
-        public ICommand resetPassword;
+        public ICommand ResetPasswordCommand;
 
         /// <summary>
         /// PreRegister starts with a blank email, since a new account should not reuse the stored
@@ -44,7 +44,7 @@ namespace Crypta.Cross
             ConfirmPassword = "";
 
             OkCommand = CatchCommand(async () => await Ok());
-            resetPassword = CatchCommand(async () => await GoResetPassword());
+            ResetPasswordCommand = CatchCommand(async () => await GoResetPassword());
 
         }
 
@@ -178,8 +178,8 @@ namespace Crypta.Cross
 
             // The password is carried to the confirm step so a confirmed account can be logged in
             // without asking again.
-            var v = new CloudView(new CloudViewModel(StatusEnum.ConfirmRegistration) { Username = Username, Password = Password });
-            NavigationService.Navigate(v, true);
+            var view = new CloudView(new CloudViewModel(StatusEnum.ConfirmRegistration) { Username = Username, Password = Password });
+            NavigationService.Navigate(view, true);
         }
 
 
@@ -190,8 +190,8 @@ namespace Crypta.Cross
             // user is sent to log in.
             if (Password == "")
             {
-                var v = new CloudView(new CloudViewModel(StatusEnum.Login) { Username = Username });
-                NavigationService.Navigate(v, false);
+                var view = new CloudView(new CloudViewModel(StatusEnum.Login) { Username = Username });
+                NavigationService.Navigate(view, false);
             } else
             {
                 Context.Configuration.CloudUsername = Username;
@@ -251,8 +251,8 @@ namespace Crypta.Cross
 
             // The confirm screen keeps the email and leaves it locked, so the code is applied to
             // the same account.
-            var v = new CloudView(new CloudViewModel(StatusEnum.ConfirmResetPassword) { Username = Username });
-            NavigationService.Navigate(v, true);
+            var view = new CloudView(new CloudViewModel(StatusEnum.ConfirmResetPassword) { Username = Username });
+            NavigationService.Navigate(view, true);
         }
 
         private async Task ConfirmResetPassword()
@@ -281,8 +281,8 @@ namespace Crypta.Cross
         /// </summary>
         private async Task GoResetPassword()
         {
-            var v = new CloudView(new CloudViewModel(StatusEnum.PreResetPassword) { Username = Username });
-            NavigationService.Navigate(v, true);
+            var view = new CloudView(new CloudViewModel(StatusEnum.PreResetPassword) { Username = Username });
+            NavigationService.Navigate(view, true);
 
             await Task.FromResult(0);
         }

@@ -78,14 +78,14 @@ namespace Crypta.Cross
             {
                 pos.Add(i);
             }
-            List<int> next = new List<int>();
+            List<int> kinds = new List<int>();
             // Every enabled kind can be drawn, but a slot is guaranteed only while one is free.
             // With Size 2, only the first two enabled kinds are guaranteed.
             for (int i = 1; i <= 4; i++)
             {
                 if (IsEnabled(i))
                 {
-                    next.Add(i);
+                    kinds.Add(i);
                     if (pos.Count > 0)
                     {
                         // Removing the chosen slot keeps a later kind from overwriting it.
@@ -97,13 +97,13 @@ namespace Crypta.Cross
             }
             // Without this check an empty kind list would make GetInt32 fail below, and any zero
             // slot would fall through to the symbol branch.
-            if (next.Count > 0)
+            if (kinds.Count > 0)
             {
                 for (int i = 0; i < pos.Count; i++)
                 {
                     // Free slots draw a kind uniformly from the enabled ones. With 3 kinds enabled
                     // and Size 16, there are 13 such draws.
-                    chars[pos[i]] = next[RandomNumberGenerator.GetInt32(0, next.Count)];
+                    chars[pos[i]] = kinds[RandomNumberGenerator.GetInt32(0, kinds.Count)];
                 }
                 for (int i = 0; i < chars.Length; i++)
                 {
@@ -126,16 +126,16 @@ namespace Crypta.Cross
         /// <summary>
         /// Maps a kind code to its checkbox. An unknown code counts as disabled.
         /// </summary>
-        bool IsEnabled(int next)
+        bool IsEnabled(int kind)
         {
             bool ok = false;
-            if (next == 1) //lowercase
+            if (kind == 1) //lowercase
                 ok = Lowercase;
-            else if (next == 2) //uppercase
+            else if (kind == 2) //uppercase
                 ok = Uppercase;
-            else if (next == 3) //numbers
+            else if (kind == 3) //numbers
                 ok = Numbers;
-            else if (next == 4) //extra chars
+            else if (kind == 4) //extra chars
                 ok = Symbols;
             return ok;
         }

@@ -154,8 +154,8 @@ namespace Crypta.Cross
         async Task Edit(object obj)
         {
             // The clicked row arrives as its index in Items.
-            int id = (int)obj;
-            var item = Items[id];
+            int index = (int)obj;
+            var item = Items[index];
             var vm = new ItemViewModel(item);
             var page = new ItemView(vm);
             NavigationService.Navigate(page);
@@ -164,7 +164,6 @@ namespace Crypta.Cross
 
         async Task Menu()
         {
-            _ = Context.Configuration.CloudUsername;
             MenuViewModel vm = new MenuViewModel();
             var buttons = new List<GCommandButton>
             {

@@ -54,10 +54,10 @@ namespace Crypta.Cross
 		private async Task BackupToFile(string password)
 		{
 			var service = serviceProvider.UseService<IFileSavePickerService>();
-			var result = await Context.GetData(password);
+			var data = await Context.GetData(password);
 			// Goes back only when the user confirms a save location; cancelling keeps the menu
 			// open.
-			if (await service.Pick(Context.DatabaseFilename, result))
+			if (await service.Pick(Context.DatabaseFilename, data))
 			{
 				NavigationService.Back();
 			}
@@ -76,20 +76,20 @@ namespace Crypta.Cross
 		private async Task BackupToEmail()
 		{
 			var service = serviceProvider.UseService<IMailSenderService>();
-			var result = await Context.LoadDatabase();
+			var data = await Context.LoadDatabase();
 			// Empty recipient fields leave the addresses to the mail app; the attachment uses the
 			// database file name.
 			await service.SendMail("", "", "", "Crypta archive", "Crypta archive attached", new Dictionary<string, byte[]>
 				{
-					{ Context.DatabaseFilename, result }
+					{ Context.DatabaseFilename, data }
 				});
 			NavigationService.Back();
 		}
 
 		private void ChangePassword()
 		{
-			var cloudView = new ChangePasswordView(new ChangePasswordViewModel());
-			NavigationService.Navigate(cloudView);
+			var changePasswordView = new ChangePasswordView(new ChangePasswordViewModel());
+			NavigationService.Navigate(changePasswordView);
 		}
 
 		private async Task CloudMenu()

@@ -44,12 +44,12 @@ namespace Crypta.Cross
             // Delete instead.
             Bindings.Add("Status", o =>
             {
-                var edit = ViewModel.Status == MoneyAccountViewModel.StatusEnum.Edit;
-                title.IsEnabled = edit;
-                save.IsVisible = edit;
-                cancel.IsVisible = edit;
-                this.edit.IsVisible = !edit;
-                delete.IsVisible = !edit;
+                var isEdit = ViewModel.Status == MoneyAccountViewModel.StatusEnum.Edit;
+                title.IsEnabled = isEdit;
+                save.IsVisible = isEdit;
+                cancel.IsVisible = isEdit;
+                edit.IsVisible = !isEdit;
+                delete.IsVisible = !isEdit;
             });
         }
 

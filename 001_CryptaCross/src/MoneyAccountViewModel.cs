@@ -66,8 +66,7 @@ namespace Crypta.Cross
         {
             if (sourceItem is null)
             {
-                var item = new MoneyAccount();
-                item.CopyTo(Item);
+                new MoneyAccount().CopyTo(Item);
             }
             else
             {
@@ -86,8 +85,7 @@ namespace Crypta.Cross
             if (sourceItem is null || string.Compare(Item.Title, sourceItem.Title, StringComparison.OrdinalIgnoreCase) != 0)
             {
                 // Titles must be unique without regard to case: "Cash" and "cash" clash.
-                var titles = Context.Database.MoneyAccounts.Any(x => string.Compare(x.Title, Item.Title, StringComparison.OrdinalIgnoreCase) == 0);
-                if (titles)
+                if (Context.Database.MoneyAccounts.Any(x => string.Compare(x.Title, Item.Title, StringComparison.OrdinalIgnoreCase) == 0))
                 {
                     ThrowException("The title '" + Item.Title + "' is already present.");
                 }

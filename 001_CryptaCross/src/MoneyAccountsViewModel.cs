@@ -73,13 +73,13 @@ namespace Crypta.Cross
             // and refilled.
             cts.Cancel();
             cts = new CancellationTokenSource();
-            var ctok = cts.Token;
+            var cancellationToken = cts.Token;
             Items.Clear();
             // Matching runs against the current Search text; an empty result leaves Items empty.
             var filtered = Context.Database.MoneyAccounts.Where(x => SmartSearch.SmartMatch(x.Title, Search)).OrderBy(x => x.Title);
             foreach (var item in filtered)
             {
-                if (ctok.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested)
                 {
                     break;
                 }
@@ -102,10 +102,10 @@ namespace Crypta.Cross
             // alone.
             if (e.PropertyName == "Title")
             {
-                var obj = sender as MoneyAccount;
+                var item = sender as MoneyAccount;
                 // Removing then re-adding puts the renamed account at its new sorted position.
-                Items.Remove(obj);
-                AddItem(obj);
+                Items.Remove(item);
+                AddItem(item);
             }
         }
 
@@ -141,23 +141,23 @@ namespace Crypta.Cross
             }
             // Inserts before the first title that sorts after the new one, keeping
             // culture-sensitive order; if none does, it goes at the end.
-            var pos = Items.FirstOrDefault(x => string.Compare(x.Title, item.Title) > 0);
-            if (pos is null)
+            var next = Items.FirstOrDefault(x => string.Compare(x.Title, item.Title) > 0);
+            if (next is null)
             {
                 Items.Add(item);
             }
             else
             {
-                var ind = Items.IndexOf(pos);
-                Items.Insert(ind, item);
+                var index = Items.IndexOf(next);
+                Items.Insert(index, item);
             }
         }
 
         async Task Add()
         {
             var vm = new MoneyAccountViewModel(null);
-            var v = new MoneyAccountView(vm);
-            NavigationService.Navigate(v);
+            var view = new MoneyAccountView(vm);
+            NavigationService.Navigate(view);
             await Task.FromResult(0);
         }
 
@@ -165,16 +165,15 @@ namespace Crypta.Cross
         {
             // The list click passes the row index, so it must be read against Items before the
             // list changes again.
-            int ind = (int)obj;
-            var vm = new MoneyAccountViewModel(Items[ind]);
-            var v = new MoneyAccountView(vm);
-            NavigationService.Navigate(v);
+            int index = (int)obj;
+            var vm = new MoneyAccountViewModel(Items[index]);
+            var view = new MoneyAccountView(vm);
+            NavigationService.Navigate(view);
             await Task.FromResult(0);
         }
 
         async Task Menu()
         {
-            var user = Context.Configuration.CloudUsername;
             var vm = new MenuViewModel();
             var buttons = new List<GCommandButton>();
             buttons.Add(new GCommandButton("Backup", vm.BackupMenuCommand));
@@ -186,16 +185,16 @@ namespace Crypta.Cross
             buttons.Add(new GCommandButton("Reset database", vm.ResetCommand));
             buttons.Add(new GCommandButton("Logout", vm.LogoutCommand));
             buttons.Add(new GCommandButton("Info", vm.AboutCommand));
-            var v = new MenuView(vm, buttons);
-            NavigationService.Navigate(v);
+            var view = new MenuView(vm, buttons);
+            NavigationService.Navigate(view);
         }
 
         async Task Operations(object obj)
         {
-            int ind = (int)obj;
-            var vm = new MoneyOperationsViewModel(Items[ind]);
-            var v = new MoneyOperationsView(vm);
-            NavigationService.Navigate(v);
+            int index = (int)obj;
+            var vm = new MoneyOperationsViewModel(Items[index]);
+            var view = new MoneyOperationsView(vm);
+            NavigationService.Navigate(view);
             await Task.FromResult(0);
         }
     }

@@ -86,13 +86,13 @@ namespace Crypta.Cross
 
         public override IPage GetPage(IFactory f)
         {
-            var p = base.GetPage(f);
+            var page = base.GetPage(f);
             // Enter triggers Save and Escape triggers Cancel through the page's default and cancel
             // buttons.
-            p.Focus = title;
-            p.DefaultButton = save;
-            p.CancelButton = cancel;
-            return p;
+            page.Focus = title;
+            page.DefaultButton = save;
+            page.CancelButton = cancel;
+            return page;
         }
 
         public override void OnGetLayout(GRect rect)

@@ -184,13 +184,13 @@ namespace Crypta.Cross
                 amount.HorizontalContentAlignment = GHorizontalAlignment.Right;
                 amount.VerticalContentAlignment = GVerticalAlignment.Center;
 
-                var p = f.Page(new List<IControl>() { date, amount, title });
+                var page = f.Page(new List<IControl>() { date, amount, title });
 
                 Bindings.Add("Date", o => date.Text = ViewModel.Date.ToString("d"));
                 Bindings.Add("Amount", o => amount.Text = ViewModel.Amount.ToString("n"));
                 Bindings.Add("Title", o => title.Text = ViewModel.Title);
 
-                return p;
+                return page;
             }
 
             public override GLayout GetLayout(GRect rect)

@@ -136,11 +136,11 @@ namespace Crypta.Cross
 
             if (e.OldItems != null)
                 foreach (MoneyOperation item in e.OldItems)
-                    Items.Remove((MoneyOperation)item);
+                    Items.Remove(item);
 
             if (e.NewItems != null)
                 foreach (MoneyOperation item in e.NewItems)
-                    AddItem((MoneyOperation)item);
+                    AddItem(item);
         }
 
         /// <summary>

@@ -48,12 +48,12 @@ internal class RegisterViewModel : BaseViewModel {
     }
 
     private void Menu() {
-        var v = new MenuViewModel();
-        var cc = new System.Collections.Generic.List<GCommandButton>();
-        cc.Add(new GCommandButton("Restore", v.RestoreMenuCommand));
-        cc.Add(new GCommandButton("Cloud", v.CloudMenuCommand));
-        cc.Add(new GCommandButton("Info", v.AboutCommand));
-        var view = new MenuView(v, cc);
+        var menuViewModel = new MenuViewModel();
+        var buttons = new System.Collections.Generic.List<GCommandButton>();
+        buttons.Add(new GCommandButton("Restore", menuViewModel.RestoreMenuCommand));
+        buttons.Add(new GCommandButton("Cloud", menuViewModel.CloudMenuCommand));
+        buttons.Add(new GCommandButton("Info", menuViewModel.AboutCommand));
+        var view = new MenuView(menuViewModel, buttons);
         NavigationService.Navigate(view, true, null);
     }
 }
