@@ -16,17 +16,17 @@ namespace Pelnevik.Cross.WPF
     public class GBiometricAuthenticationService : IBiometricAuthenticationService
     {
         private readonly string storageName;
-        private readonly IEncryptionService encriptionService;
+        private readonly IEncryptionService encryptionService;
         private KeyCredential credential;
 
         public string Name => "Windows Hello";
 
         public bool ProvidesUIConfirmation => true;
 
-        public GBiometricAuthenticationService(string storageName, IEncryptionService encriptionService)
+        public GBiometricAuthenticationService(string storageName, IEncryptionService encryptionService)
         {
             this.storageName = storageName;
-            this.encriptionService = encriptionService;
+            this.encryptionService = encryptionService;
         }
 
         public async Task<bool> IsSupported()
@@ -49,7 +49,7 @@ namespace Pelnevik.Cross.WPF
                 string tokenBase64 = Convert.ToBase64String(token.ToArray());
                 var buffer = CryptographicBuffer.ConvertStringToBinary(value, BinaryStringEncoding.Utf8);
 
-                string encryptedBase64 = Convert.ToBase64String(await this.encriptionService.Encrypt(buffer.ToArray(), tokenBase64));
+                string encryptedBase64 = Convert.ToBase64String(await this.encryptionService.Encrypt(buffer.ToArray(), tokenBase64));
 
                 PasswordVault vault = new PasswordVault();
                 // Resource is the storage name and user name is the key, which is how LoadKey
@@ -104,7 +104,7 @@ namespace Pelnevik.Cross.WPF
             if (buffer != null)
             {
                 string tokenBase64 = Convert.ToBase64String(buffer.ToArray());
-                var decrypted = await this.encriptionService.Decrypt(encoded, tokenBase64);
+                var decrypted = await this.encryptionService.Decrypt(encoded, tokenBase64);
 
                 value = CryptographicBuffer.ConvertBinaryToString(BinaryStringEncoding.Utf8, decrypted.AsBuffer());
                 loaded = true;

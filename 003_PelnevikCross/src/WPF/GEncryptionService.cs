@@ -41,9 +41,9 @@ namespace Pelnevik.Cross.WPF
                             ms.Write(provider.IV);
                             using (var cryptostream = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
                             {
-                                using (BinaryWriter sw = new BinaryWriter(cryptostream))
+                                using (BinaryWriter writer = new BinaryWriter(cryptostream))
                                 {
-                                    sw.Write(data);
+                                    writer.Write(data);
                                 }
                             }
 
@@ -92,9 +92,9 @@ namespace Pelnevik.Cross.WPF
                         {
                             using (var cryptostream = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                             {
-                                using (BinaryReader sw = new BinaryReader(cryptostream))
+                                using (BinaryReader reader = new BinaryReader(cryptostream))
                                 {
-                                    result = sw.ReadToEnd();
+                                    result = reader.ReadToEnd();
                                 }
                             }
                         }

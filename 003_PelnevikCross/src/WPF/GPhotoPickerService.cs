@@ -40,8 +40,8 @@ namespace Pelnevik.Cross.WPF
 
                 if (w > width || h > height)
                 {
-                    double newWidthAspect = (double)width / (double)w;
-                    double newHeightAspect = (double)height / (double)h;
+                    double newWidthAspect = (double)width / w;
+                    double newHeightAspect = (double)height / h;
 
                     double scale = Math.Min(newWidthAspect, newHeightAspect);
 
@@ -62,15 +62,15 @@ namespace Pelnevik.Cross.WPF
         /// </summary>
         private static Image CreateImage(byte[] data)
         {
-            var m = new MemoryStream(data);
-            return Image.FromStream(m);
+            var stream = new MemoryStream(data);
+            return Image.FromStream(stream);
         }
 
-        private static byte[] CreateJpeg(BitmapImage imageC, int quality)
+        private static byte[] CreateJpeg(BitmapImage image, int quality)
         {
             MemoryStream ms = new MemoryStream();
             var encoder = new JpegBitmapEncoder() { QualityLevel = quality };
-            encoder.Frames.Add(BitmapFrame.Create(imageC));
+            encoder.Frames.Add(BitmapFrame.Create(image));
             encoder.Save(ms);
             return ms.ToArray();
         }

@@ -21,7 +21,7 @@ namespace Pelnevik.Cross.UI.WPF
             return Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        public static GColor FromNativeControl(Color color)
+        public static GColor FromNativeColor(Color color)
         {
             return new GColor(color.A, color.R, color.G, color.B);
         }

@@ -135,7 +135,7 @@ namespace Pelnevik.Cross.UI.WPF
             {
                 // The position in the pins list is the index raised by PinClicked, matching the
                 // order of Add calls.
-                var index = this.pins.IndexOf(sender as Microsoft.Maps.MapControl.WPF.Pushpin);
+                var index = this.pins.IndexOf(pin);
                 if (index >= 0)
                 {
                     this.PinClicked.Invoke(index);

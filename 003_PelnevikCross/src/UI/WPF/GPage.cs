@@ -50,8 +50,8 @@ namespace Pelnevik.Cross.UI.WPF
             {
                 // Only GButton values work; any other type makes the cast null and the next line
                 // throws.
-                var b = value as GButton;
-                b.Control.IsCancel = true;
+                var button = value as GButton;
+                button.Control.IsCancel = true;
             }
         }
 
@@ -59,8 +59,8 @@ namespace Pelnevik.Cross.UI.WPF
         {
             set
             {
-                var b = value as GButton;
-                b.Control.IsDefault = true;
+                var button = value as GButton;
+                button.Control.IsDefault = true;
             }
         }
         public IControl Focus
@@ -76,8 +76,8 @@ namespace Pelnevik.Cross.UI.WPF
             {
                 // Reads the canvas background that the setter writes; until one is set, the window
                 // background shows through. A non-solid brush throws.
-                var b = (this.canvas.Background ?? this.window.Background) as System.Windows.Media.SolidColorBrush;
-                return GControl.FromNativeControl(b.Color);
+                var brush = (this.canvas.Background ?? this.window.Background) as System.Windows.Media.SolidColorBrush;
+                return GControl.FromNativeColor(brush.Color);
             }
             set
             {
