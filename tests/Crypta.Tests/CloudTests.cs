@@ -3,7 +3,7 @@ using Crypta.Cross;
 namespace Crypta.Tests;
 
 /// <summary>
-/// Job 13: Landevik Cloud, against its stand-in on 127.0.0.1.
+/// Landevik Cloud, against its stand-in on 127.0.0.1.
 /// </summary>
 public class CloudTests
 {

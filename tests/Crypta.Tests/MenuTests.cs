@@ -5,7 +5,7 @@ using Pelnevik.Cross.UI;
 namespace Crypta.Tests;
 
 /// <summary>
-/// Jobs 8 to 12 and 14 to 16: the menu's jobs, the start's error page and the relock.
+/// The menu's jobs, the start's error page and the relock.
 /// </summary>
 public class MenuTests
 {

@@ -4,7 +4,7 @@ using Crypta.Cross;
 namespace Crypta.Tests;
 
 /// <summary>
-/// Jobs 6 and 7: the money accounts and their operations.
+/// The money accounts and their operations.
 /// </summary>
 public class MoneyTests
 {

@@ -4,7 +4,7 @@ using Pelnevik.Cross.UI;
 namespace Crypta.Tests;
 
 /// <summary>
-/// Jobs 3 to 5: the passwords list, a password, and the generator.
+/// The passwords list, a password, and the generator.
 /// </summary>
 public class PasswordTests
 {

@@ -4,7 +4,7 @@ using Pelnevik.Cross.UI;
 namespace Crypta.Tests;
 
 /// <summary>
-/// Jobs 1 and 2: the first start, and the login.
+/// The first start, and the login.
 /// </summary>
 public class StartTests
 {
