@@ -32,7 +32,7 @@ namespace Crypta.Cross
             Bindings.Add(nameof(ErrorViewModel.Text), x => text.Text = ViewModel.Text);
             // Retry hides while a retry is running and stays hidden unless a new ErrorViewModel is
             // shown.
-            Bindings.Add(nameof(ErrorViewModel.ErrorOccured), x => retry.IsVisible = ViewModel.ErrorOccured);
+            Bindings.Add(nameof(ErrorViewModel.ErrorOccurred), x => retry.IsVisible = ViewModel.ErrorOccurred);
             Bindings.Add(retry.Clicked, ViewModel.RetryCommand);
 
             

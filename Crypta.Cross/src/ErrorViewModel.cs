@@ -9,12 +9,12 @@ namespace Crypta.Cross
         public ErrorViewModel(string text)
         {
             Text = text;
-            ErrorOccured = true;
+            ErrorOccurred = true;
             RetryCommand = CatchCommand(async () => await Retry());
         }
         string _text = "";
-        bool _errorOccured;
-        public bool ErrorOccured { get => _errorOccured; set => Set(ref _errorOccured, value); }
+        bool _errorOccurred;
+        public bool ErrorOccurred { get => _errorOccurred; set => Set(ref _errorOccurred, value); }
         public string Text { get => _text; set => Set(ref _text, value); }
         public ICommand RetryCommand;
 
@@ -25,7 +25,7 @@ namespace Crypta.Cross
         public async Task Retry()
         {
             Text = "";
-            ErrorOccured = false;
+            ErrorOccurred = false;
             await App.Instance.Init();
         }
 
